@@ -296,12 +296,12 @@ namespace Vector.Reusable.ModelFramework
 
 		#region IEnumerable<T_ModelObject> Members
 
-		IEnumerator<T_ModelObject> IEnumerable<T_ModelObject>.GetEnumerator()
+		public IEnumerator<T_ModelObject> GetEnumerator()
 		{
 			return PrimaryObjectContainer.GetEnumerator();
 		}
 
-		public IEnumerator<ModelObject> GetEnumerator()
+		IEnumerator<ModelObject> IModelObjectSet.GetEnumerator()
 		{
 			return PrimaryObjectContainer.GetEnumerator();
 		}
@@ -532,8 +532,54 @@ namespace Vector.Reusable.ModelFramework
 		}
 	}
 
+	/// <summary>
+	/// A set whose element type may be abstract: it creates objects of a concrete type.
+	/// </summary>
+	[DataContract(Name = "_AOSF")]
+	public abstract class AbstractObjectSetWithFactory<T_ModelObject> : ModelObjectSet<T_ModelObject>
+		where T_ModelObject : ModelObject
+	{
+		protected AbstractObjectSetWithFactory(ModelObject holderModelObject)
+			: base(holderModelObject)
+		{
+		}
+
+		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>(int insertAtIndex)
+			where T_ConcreteModelObject : T_ModelObject, new()
+		{
+			var modelObject = new T_ConcreteModelObject();
+			((IMasterObject)modelObject).SetMasterContainer(this);
+			DoCreateAddAndNotifyActionAndRecordAction(insertAtIndex, modelObject);
+			return modelObject;
+		}
+
+		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>()
+			where T_ConcreteModelObject : T_ModelObject, new()
+		{
+			return CreateAndAdd<T_ConcreteModelObject>(PrimaryObjectContainer.Count);
+		}
+
+		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>(int insertAtIndex, InitObject<T_ConcreteModelObject> initFunction)
+			where T_ConcreteModelObject : T_ModelObject, new()
+		{
+			var modelObject = new T_ConcreteModelObject();
+			((IMasterObject)modelObject).SetMasterContainer(this);
+			var action = DoCreateAddAndNotifyAction(insertAtIndex, modelObject);
+			DoRecordAction(action);
+			initFunction(modelObject);
+			DoExecuteAddAndNotifyAction(action);
+			return modelObject;
+		}
+
+		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>(InitObject<T_ConcreteModelObject> initFunction)
+			where T_ConcreteModelObject : T_ModelObject, new()
+		{
+			return CreateAndAdd<T_ConcreteModelObject>(PrimaryObjectContainer.Count, initFunction);
+		}
+	}
+
 	[DataContract(Name = "_MOSF")]
-	public abstract class ModelObjectSetWithFactory<T_ModelObject> : ModelObjectSet<T_ModelObject>
+	public abstract class ModelObjectSetWithFactory<T_ModelObject> : AbstractObjectSetWithFactory<T_ModelObject>
 		where T_ModelObject : ModelObject, new()
 	{
 		protected ModelObjectSetWithFactory(ModelObject holderModelObject)
@@ -572,41 +618,6 @@ namespace Vector.Reusable.ModelFramework
 		public T_ModelObject CreateAndAdd(InitObject<T_ModelObject> initFunction)
 		{
 			return CreateAndAdd(PrimaryObjectContainer.Count, initFunction);
-		}
-
-
-
-		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>(int insertAtIndex)
-			where T_ConcreteModelObject : T_ModelObject, new()
-		{
-			var modelObject = new T_ConcreteModelObject();
-			((IMasterObject)modelObject).SetMasterContainer(this);
-			DoCreateAddAndNotifyActionAndRecordAction(insertAtIndex, modelObject);
-			return modelObject;
-		}
-
-		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>()
-			where T_ConcreteModelObject : T_ModelObject, new()
-		{
-			return CreateAndAdd<T_ConcreteModelObject>(PrimaryObjectContainer.Count);
-		}
-
-		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>(int insertAtIndex, InitObject<T_ConcreteModelObject> initFunction)
-			where T_ConcreteModelObject : T_ModelObject, new()
-		{
-			var modelObject = new T_ConcreteModelObject();
-			((IMasterObject)modelObject).SetMasterContainer(this);
-			var action = DoCreateAddAndNotifyAction(insertAtIndex, modelObject);
-			DoRecordAction(action);
-			initFunction(modelObject);
-			DoExecuteAddAndNotifyAction(action);
-			return modelObject;
-		}
-
-		public T_ConcreteModelObject CreateAndAdd<T_ConcreteModelObject>(InitObject<T_ConcreteModelObject> initFunction)
-			where T_ConcreteModelObject : T_ModelObject, new()
-		{
-			return CreateAndAdd<T_ConcreteModelObject>(PrimaryObjectContainer.Count, initFunction);
 		}
 
 		public T_ModelObject SetInDictionary<T_Key, T_Value>(T_Key key, T_Value value)

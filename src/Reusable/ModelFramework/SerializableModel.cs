@@ -192,7 +192,7 @@ namespace Vector.Reusable.ModelFramework
 			{
 				// preserveObjectReferences is true so objects reached through several paths are
 				// written once and referenced by id, keeping shared references on reload.
-				var dataContractSerializer = new DataContractSerializer(typeof(T_Model), modelObjectTypes, int.MaxValue, false, true, null);
+				var dataContractSerializer = new DataContractSerializer(typeof(T_Model), new DataContractSerializerSettings { KnownTypes = modelObjectTypes, MaxItemsInObjectGraph = int.MaxValue, PreserveObjectReferences = true });
 				var xmlWriterSettings = new XmlWriterSettings{Indent = true};
 				using (xmlWriter = XmlWriter.Create(stream, xmlWriterSettings))
 				{
@@ -424,7 +424,7 @@ namespace Vector.Reusable.ModelFramework
 				// rejected by the default reader limits.
 				var quotas = new XmlDictionaryReaderQuotas { MaxStringContentLength = int.MaxValue, MaxDepth = int.MaxValue };
 				reader = XmlDictionaryReader.CreateTextReader(effectiveStream, quotas);
-				var dataContractSerializer = new DataContractSerializer(type, modelObjectTypes, int.MaxValue, false, true, null);
+				var dataContractSerializer = new DataContractSerializer(type, new DataContractSerializerSettings { KnownTypes = modelObjectTypes, MaxItemsInObjectGraph = int.MaxValue, PreserveObjectReferences = true });
 				deserializedModel = (T_Model)dataContractSerializer.ReadObject(reader, true);
 			}
 			catch (Exception e)
