@@ -9,7 +9,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         private string mName = string.Empty;
 
 
-        [Link(Type = LinkType.Rel)]
+        [Link(Type = (int)EnumLinkType.ControlVariable2Namespace)]
         private Namespace mNamespace;
 
         public string Name

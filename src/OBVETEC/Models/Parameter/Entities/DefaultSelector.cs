@@ -11,10 +11,10 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
     /// </summary>
     public class DefaultSelector : DataModelObject, IModelObjectLinkSource
     {
-        [Link(Type = LinkType.Singular)]
+        [Link(Type = (int)EnumLinkType.DefaultSelector2ControlVariable)]
         ControlVariableRef mCtrlVarDependency;
 
-        [Link(Type = LinkType.Plural)]
+        [Link(Type = (int)EnumLinkType.DefaultSelector2Selector)]
         Selector mSelector;
 
         public ControlVariableRef CtrlVarDependency

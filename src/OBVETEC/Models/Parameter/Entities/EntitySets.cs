@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Runtime.Remoting.Contexts;
 using Vector.Reusable.ModelFramework;
 
 namespace Vector.OBVETEC.Models.Parameter.Entities
@@ -46,7 +45,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         [Child]
         private ParameterValueSet mParameterValueCollection;
 
-        [Link(Type = ModelObjectLinkType.Directed)]
+        [Link(Type = (int)EnumLinkType.ParameterValueListDependency2Selector)]
         private Selector mSelector;
 
         public ParameterValueSet Values

@@ -32,6 +32,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
 		Message,
 		FrFrame,
 		PDU,
-		FrPDU
+		FrPDU,
+		Auto
 	} // EnumParameterValueType
 } // namespace Vector.OBVETEC.Models.Parameter.Entities

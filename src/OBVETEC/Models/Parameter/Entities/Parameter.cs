@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Vector.OBVETEC.Models.Parameter.Validation;
-using Vector.OBVETEC.Models.Parameter.Validation.Error;
 using Vector.OBVETEC.Models.Parameter.ModelCommon;
-using Vector.OBVETEC.Models.Parameter.ValueConversion;
 using Vector.Reusable.ModelFramework;
-using Vector.Reusable.ModelFramework.OperationResult;
 
 
 
@@ -22,7 +19,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         private EnumParameterValueType mParameterValueType;
         private bool mParameterValueAutoType = true;
 
-        [Link(Type = LinkType.Singular | LinkType.Plural)]
+        [Link(Type = (int)EnumLinkType.Parameter2Namespace)]
         private Namespace mNamespace;
 
         private string mInfoString = string.Empty;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Vector.Reusable.ModelFramework;
-using Vector.OBVETEC.Models.Parameter.ModelChanges;
-using Vector.Reusable.ModelFramework.OperationResult;
 
 
 namespace Vector.OBVETEC.Models.Parameter.Entities

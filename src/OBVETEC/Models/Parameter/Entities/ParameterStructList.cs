@@ -5,10 +5,8 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
     using System.Linq;
     using System.Runtime.InteropServices;
 
-    using Vector.OBVETEC.Models.Parameter.Entities.CommonInterfaces;
     using Vector.OBVETEC.Models.Parameter.ModelCommon;
     using Vector.OBVETEC.Models.Parameter.Validation;
-    using Vector.OBVETEC.Models.Parameter.Validation.InvalidObjectProducts;
     using Vector.Reusable.ModelFramework;
     using Vector.OBVETEC.Models.Parameter.Reusables;
 
@@ -31,7 +29,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         /// <summary>
         /// Member variable for namespace.
         /// </summary>
-        [Link(Type = LinkType.DirectLink)]
+        [Link(Type = (int)EnumLinkType.ParameterListSet2Namespace)]
         private Namespace mNamespace;
 
         /// <summary>

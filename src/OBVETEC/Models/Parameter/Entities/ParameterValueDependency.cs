@@ -12,7 +12,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         [Child]
         private ParameterValue mParameterValue;
 
-        [Link(Type = ModelObjectLinkType.Directed)]
+        [Link(Type = (int)EnumLinkType.ParameterValueDepdendency2Selector)]
         private Selector mSelector;
 
         public ParameterValue Value

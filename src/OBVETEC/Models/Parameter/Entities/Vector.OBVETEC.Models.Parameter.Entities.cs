@@ -382,7 +382,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         [Child]
         private ParameterValueListDependencySet mParameterValueListDependencyCollection;
 
-        [Link(Type = LinkTypes.parameterValueListDependency_Namespace)]
+        [Link(Type = (int)EnumLinkType.ParameterList2Namespace)]
         private Namespace mNamespace = null;
 
         public string Name
@@ -714,7 +714,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
     }
     public class ParameterStruct : DataModelObject, IModelObjectLinkSource, IParameterList, IValidationEntity
     {      
-        [Link(Type = LinkTypes.ParameterStruct)]
+        [Link(Type = (int)EnumLinkType.ParameterStruct2Namespace)]
         private Namespace mNamespace = null;
 
         [Child]

@@ -292,7 +292,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 					// section.
 					section = ModelObjectFactory.CreateScalarParameterFileSection(mCurrentGroup, false);
 				}
-				Parameter para = ModelObjectFactory.CreateParameter(section);
+				Entities.Parameter para = ModelObjectFactory.CreateParameter(section);
 
 				string nameString = numOfTokens > 0 ? strings[0] : "";
 				string typeString = numOfTokens > 1 ? strings[1] : "";
@@ -520,7 +520,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 			// Type line, no parameters are created.
 			for (int i = 2; i < valueTypesLineCount; i++)
 			{
-				Parameter para = ModelObjectFactory.CreateParameter(paraStruct);
+				Entities.Parameter para = ModelObjectFactory.CreateParameter(paraStruct);
 				string nameString = valueTypesLineCount > i && paraNamesLine != null ? paraNamesLine[i] : "";
 				string valueTypeString = valueTypesLineCount > i && valueTypesLine != null ? valueTypesLine[i].Trim() : "Auto";
 				string infoString = infoStringsLineCount > i && infoStringsLine != null ? infoStringsLine[i] : "";
@@ -732,7 +732,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 				}
 				else
 				{
-					Parameter para = ModelObjectFactory.CreateParameter(section);
+					Entities.Parameter para = ModelObjectFactory.CreateParameter(section);
 
 					string nameString = numOfTokens > 0 ? strings[0] : "";
 					string typeString = numOfTokens > 1 ? strings[1] : "";
@@ -1086,7 +1086,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 						GetNameAndNamespaces(nameString, out Namespace ns, out string name);
 						paraNames.Add(nameString);
 
-						Parameter para = null;
+						Entities.Parameter para = null;
 						// Parameters are created only while reading the first selector's columns.
 						// Later selectors look up an existing parameter by name and namespace, so
 						// a name that does not appear under the first selector gets no values for
@@ -1112,7 +1112,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 						}
 						else //find parameters
 						{
-							foreach (Parameter p in paraStruct.Parameters)
+							foreach (Entities.Parameter p in paraStruct.Parameters)
 							{
 								if (p.Name == name && p.Namespace as Namespace == ns)
 								{

@@ -398,7 +398,7 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                 parametersInContext.Add(entity.Name, entity);
             }
 
-            foreach (Parameter parameter in parameterStruct.Parameters)
+            foreach (Entities.Parameter parameter in parameterStruct.Parameters)
             {
                 isValid &= ValidateIParameterList(resultCollector, parameter, parametersInContext, symbolValidator, true);
 

@@ -32,7 +32,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
         /// Held only as a link; on load it is rebuilt from mTUStartValueRef, so both fields must be
         /// kept in step.
         /// </summary>
-        [DataMember(Name = "TUStartValue"), Link(Type = EnumLinkType.Unidirectional)]
+        [DataMember(Name = "TUStartValue"), Link(Type = (int)EnumLinkType.ControlVariable2TUStartValue)]
         private ControlVariableValue mTUStartValue;
         [DataMember(Name = "TUStartValueRef")]
         private string mTUStartValueRef = string.Empty;

@@ -29,9 +29,9 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
         [DataMember(Name = "DataValue")]
         private IList<byte> mDataValue;
 
-        [DataMember(Name = "DependentOnValues"), Link(Type = EnumLinkType.BidirectionalTarget)]
+        [DataMember(Name = "DependentOnValues"), Link(Type = (int)EnumLinkType.ControlVariableValue2DependentValues)]
         private ControlVariableValueSet mDependentOnValues;
-        [DataMember(Name = "ImplyingValues"), Link(Type = EnumLinkType.BidirectionalSource)]
+        [DataMember(Name = "ImplyingValues"), Link(Type = (int)EnumLinkType.ControlVariableValue2ImplyingValues)]
         private ControlVariableValueSet mImplyingValues;
 
         [DataMember(Name = "ParameterFileDependencies"), Child]

@@ -3,10 +3,8 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
     using System.Globalization;
     using System.Runtime.Serialization;
 
-    using Vector.Reusable.ModelFramework.ChangeListener;
 
     using Vector.Reusable.ModelFramework;
-    using Vector.Reusable.ModelFramework.ModelObject;
 
     [DataContract(Name="ValueTableEntry")]
     public class ValueTableEntry : DataModelObject

@@ -3,7 +3,6 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
     using System.Runtime.Serialization;
 
     using Vector.Reusable.ModelFramework;
-    using Vector.Reusable.ModelFramework.ModelObject;
 
     [DataContract(Name = "ValueTableSet")]
     public class ValueTableSet : ModelObjectSetWithFactory<ValueTable>

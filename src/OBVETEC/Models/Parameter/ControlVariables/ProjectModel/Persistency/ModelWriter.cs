@@ -267,7 +267,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
                 var dependentOnValuesCollection = xmlItem.AddElement("DependentOnValues");
                 foreach (ControlVariableValue value in item.DependentOnValues)
                 {
-                    dependentOnValuesCollection.AddElement("VariantPropertyValueRef", ((ICoreModelObject)value).PersistencyGuid);
+                    dependentOnValuesCollection.AddElement("VariantPropertyValueRef", ((IControlVariableValue)value).PersistencyGuid);
                 }
             }
 
@@ -275,7 +275,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
                 var implyingValuesCollection = xmlItem.AddElement("ImplyingValues");
                 foreach (ControlVariableValue value in item.ImplyingValues)
                 {
-                    implyingValuesCollection.AddElement("VariantPropertyValueRef", ((ICoreModelObject)value).PersistencyGuid);
+                    implyingValuesCollection.AddElement("VariantPropertyValueRef", ((IControlVariableValue)value).PersistencyGuid);
                 }
             }
 
