@@ -211,15 +211,6 @@ namespace Vector.OBVETEC.Models.Parameter
             ActionManager.Clear();
         }
 
-        /// <summary>
-        /// gets or sets the ActionManager
-        /// </summary>
-        public VActionManager ActionManager
-        {
-            get;
-            internal set;
-        }
-
         #endregion
 
 
