@@ -1690,8 +1690,8 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 		}
 
 		/// <summary>
-		/// "Auto" and every unrecognised string both map to String. In GetValidValueType, only a
-		/// return of Auto would count as an error.
+		/// "Auto" maps to String; an unrecognised string maps to Auto, which GetValidValueType
+		/// reports as an error.
 		/// </summary>
 		private static EnumParameterValueType ConvertValueTypeString(string value)
 		{
@@ -1743,7 +1743,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 				case Constants.FrPDUReadableString:
 					return EnumParameterValueType.FrPDU;
 				default:
-					return EnumParameterValueType.String;
+					return EnumParameterValueType.Auto;
 			}
 		}
 
