@@ -61,7 +61,9 @@ namespace ParameterFileCheck
             Console.WriteLine("Valid: " + (valid ? "yes" : "no"));
             foreach (ModelValidationResult result in collector.Results)
             {
-                Console.WriteLine("  " + result.Depth + ": " + result.ErrorText + " (" + result.ModelPosition + ")");
+                var position = result.ModelPosition;
+                Console.WriteLine("  " + result.Depth + ": " + result.ErrorText + " (" + position.PositionType + " at group " + position.Group.IndexInMasterContainer
+                    + ", section " + position.Section.IndexInMasterContainer + ", parameter " + position.Parameter.IndexInMasterContainer + ")");
             }
 
             Console.WriteLine();
