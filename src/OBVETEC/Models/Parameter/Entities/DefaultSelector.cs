@@ -62,15 +62,14 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             var selector = this.Selector;
             if (selector != null)
             {
-                // Looked up in this object's own ParentSection, so the new selector gets a link
-                // found in the source section; a missing match leaves null.
-                newDefaultSelector.Selector = ParentSection.Selectors.GetSelectorByValueAsString(selector.ValueAsString);
+                // Looked up in the target's section by value text; a missing match leaves null.
+                newDefaultSelector.Selector = newDefaultSelector.ParentSection.Selectors.GetSelectorByValueAsString(selector.ValueAsString);
             }
 
             var ctrlVarDep = CtrlVarDependency;
             if (ctrlVarDep != null)
             {
-                newDefaultSelector.CtrlVarDependency = ParentSection.ParameterDB.ControlVariableRefs.GetCtrlVarByValueAsString(ctrlVarDep.ValueAsString);
+                newDefaultSelector.CtrlVarDependency = newDefaultSelector.ParentSection.ParameterDB.ControlVariableRefs.GetCtrlVarByValueAsString(ctrlVarDep.ValueAsString);
             } 
         }
 
