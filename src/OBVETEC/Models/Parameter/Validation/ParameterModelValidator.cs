@@ -128,7 +128,7 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
             ParameterModel model = ParameterModelHelper.LoadParameterModel(parameterFilePath);
             if (model == null)
             {
-                resultCollector.Results.Add(new ModelValidationResult(0, Resources.ErrorCannotLoadFile,
+                resultCollector.Results.Add(new ModelValidationResult(0, string.Format(CultureInfo.CurrentCulture, Resources.ErrorCannotLoadFile, parameterFilePath),
                                                                       new ParameterModelPosition { PositionType = EnumPositionType.InvalidFile}, ValidationResultDepth.Strong));
                 return false;
             }
@@ -599,7 +599,7 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                                             // method's result.
                                             if ((iValue < controlVar.Min.IntegerValue) || (iValue > controlVar.Max.IntegerValue))
                                             {
-                                                resultCollector.SetError(2, Resources.WarningCtrlVarNotInRange, position, ValidationResultDepth.Weak);
+                                                resultCollector.SetError(2, string.Format(CultureInfo.CurrentCulture, Resources.WarningCtrlVarNotInRange, controlVar.FullyQualifiedName), position, ValidationResultDepth.Weak);
                                             }
                                         }
                                         else if (controlVar.PossibleValues != null && controlVar.PossibleValues.Count > 0)
@@ -611,7 +611,7 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                                             // when Min or Max is missing.
                                             if (controlVar.PossibleValues.All(val => (val.IntegerValue != iValue)))
                                             {
-                                                resultCollector.SetError(2, Resources.WarningCtrlVarNotInPossibleValues, position, ValidationResultDepth.Weak); 
+                                                resultCollector.SetError(2, string.Format(CultureInfo.CurrentCulture, Resources.WarningCtrlVarNotInPossibleValues, controlVar.FullyQualifiedName, selector.OriginalStringValue), position, ValidationResultDepth.Weak); 
                                             }
                                         }
                                     }
@@ -629,7 +629,7 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                                 case EnumControlVariableValueType.Double://tyically never used for selectors
                                 default:
                                     position.PositionType = EnumPositionType.SelectorType;
-                                    resultCollector.SetError(1, string.Format(CultureInfo.CurrentCulture, Resources.ErrorControlVarType, controlVar.ValueType), position, ValidationResultDepth.Weak);
+                                    resultCollector.SetError(1, string.Format(CultureInfo.CurrentCulture, Resources.ErrorControlVarType, controlVar.ValueType, selector.IndexInMasterContainer), position, ValidationResultDepth.Weak);
                                     isValid = false;
                                     break;
                             }
