@@ -19,6 +19,11 @@ namespace Vector.Reusable.ModelFramework
 			mModel = model;
 		}
 
+		protected Model Model
+		{
+			get { return mModel; }
+		}
+
 		protected abstract void DoExecute();
 		protected abstract void DoUnExecute();
 
@@ -139,11 +144,6 @@ namespace Vector.Reusable.ModelFramework
 			mObjectSet = objectSet;
 			mModelObject = modelObject;
 			mIndex = index;
-		}
-
-		protected Model Model
-		{
-			get { return ((IMasterObjectContainer)mObjectSet).InternalModel; }
 		}
 
 		protected abstract bool Apply();
