@@ -180,24 +180,18 @@ namespace Vector.Reusable.ModelFramework
 		/// </summary>
 		protected void SetProperty<T>(T oldValue, T newValue, Action<T> setter)
 		{
-			Model.ExecuteAndRecordAction(InternalModel, this, new ChangeModelAction(InternalModel, () => ApplyProperty(setter, newValue), () => ApplyProperty(setter, oldValue)));
+			var model = InternalModel;
+			Model.ExecuteAndRecordAction(model, this, new ChangeModelAction(model, () => ApplyProperty(setter, newValue), () => ApplyProperty(setter, oldValue)));
 		}
 
 		private void ApplyProperty<T>(Action<T> setter, T value)
 		{
 			setter(value);
-			NotifyPropertyChanged();
-		}
-
-		private void NotifyPropertyChanged()
-		{
-			var model = InternalModel;
-			if (model != null)
+			if (InternalModel != null)
 			{
-				model.SetDirtyFlag();
 				PropertyChangedCallback();
-				model.NotifyPostPropChange(this);
 			}
+			ExplicitNotifyPostPropChange();
 		}
 
 		protected void ExplicitNotifyPostPropChange()
@@ -232,7 +226,8 @@ namespace Vector.Reusable.ModelFramework
 			}
 			bool isChild = fieldInfo != null && IsChildField(fieldInfo);
 			int linkType = GetLinkType(fieldInfo);
-			Model.ExecuteAndRecordAction(InternalModel, this, new ChangeModelAction(InternalModel,
+			var model = InternalModel;
+			Model.ExecuteAndRecordAction(model, this, new ChangeModelAction(model,
 				() => ApplySingleRef(setter, oldValue, value, isChild, linkType),
 				() => ApplySingleRef(setter, value, oldValue, isChild, linkType)));
 		}
