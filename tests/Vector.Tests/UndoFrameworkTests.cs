@@ -18,7 +18,9 @@ namespace Vector.Tests
         public void ActionManager_UndoesAndRedoesRecordedActions()
         {
             var manager = new VActionManager();
+            manager.IsModelInLastSavedState = true;
             manager.RecordAction(Change(1));
+            Assert.False(manager.IsModelInLastSavedState);
             manager.RecordAction(Change(2));
             Assert.Equal(2, mValue);
 
@@ -38,6 +40,66 @@ namespace Vector.Tests
             Assert.False(manager.CanRedo);
             manager.Undo();
             Assert.Equal(1, mValue);
+        }
+
+        /// <summary>
+        /// A change of mValue that absorbs the change recorded after it, so both undo as one step.
+        /// </summary>
+        private class MergingChange : VActionBase
+        {
+            private readonly UndoFrameworkTests mOwner;
+            private readonly int mOldValue;
+            private int mNewValue;
+
+            public MergingChange(UndoFrameworkTests owner, int newValue)
+            {
+                mOwner = owner;
+                mOldValue = owner.mValue;
+                mNewValue = newValue;
+            }
+
+            protected override void ExecuteCore()
+            {
+                mOwner.mValue = mNewValue;
+            }
+
+            protected override void UnExecuteCore()
+            {
+                mOwner.mValue = mOldValue;
+            }
+
+            public override bool TryToMerge(IVAction actionToMerge)
+            {
+                var next = actionToMerge as MergingChange;
+                if (next == null)
+                {
+                    return false;
+                }
+                mNewValue = next.mNewValue;
+                ExecuteCore();
+                return true;
+            }
+        }
+
+        [Fact]
+        public void ActionManager_MergesOnlyIntoTheLastActionOfTheHistory()
+        {
+            var manager = new VActionManager();
+            manager.RecordAction(new MergingChange(this, 1));
+            manager.RecordAction(new MergingChange(this, 2));
+            manager.Undo();
+            Assert.Equal(0, mValue);
+            Assert.False(manager.CanUndo);
+
+            // An undone action takes no more merges: the next one is recorded on its own.
+            manager.RecordAction(new MergingChange(this, 3));
+            Assert.Equal(3, mValue);
+            manager.Undo();
+            Assert.Equal(0, mValue);
+
+            manager.Clear();
+            manager.RecordAction(new MergingChange(this, 4));
+            Assert.True(manager.CanUndo);
         }
 
         [Fact]

@@ -410,7 +410,11 @@ namespace Vector.Reusable.ModelFramework
 			Interlocked.Exchange(ref mLastUniqueKeyIndexSnapshot, null);
 		}
 
-		private void UpdateStringIndexIfRequired(ref MultiMap<string, T_ModelObject> indexContainer, ReplyStringForStringIndex<T_ModelObject> replyStringForStringIndex)
+		/// <summary>
+		/// Returns the index that was current for this call, so a concurrent InvalidateIndexes
+		/// cannot take it away before the lookup.
+		/// </summary>
+		private MultiMap<string, T_ModelObject> UpdateStringIndexIfRequired(ref MultiMap<string, T_ModelObject> indexContainer, ReplyStringForStringIndex<T_ModelObject> replyStringForStringIndex)
 		{
 			MultiMap<string, T_ModelObject> currentIndex = null;
 			Interlocked.Exchange(ref currentIndex, indexContainer);
@@ -419,31 +423,38 @@ namespace Vector.Reusable.ModelFramework
 				// Double-checked: a second caller waiting here finds the index already built and
 				// skips the rebuild.
 				Monitor.Enter(this);
-				if(null == indexContainer)
+				try
 				{
-					currentIndex = new MultiMap<string, T_ModelObject>(mStringComparer);
-					foreach (var entry in PrimaryObjectContainer)
+					currentIndex = indexContainer;
+					if(null == indexContainer)
 					{
-						// Each entry gets exactly one string, so it appears under one key; equal
-						// strings collect several entries.
-						currentIndex.Add(replyStringForStringIndex(entry), entry);
+						currentIndex = new MultiMap<string, T_ModelObject>(mStringComparer);
+						foreach (var entry in PrimaryObjectContainer)
+						{
+							// Each entry gets exactly one string, so it appears under one key; equal
+							// strings collect several entries.
+							currentIndex.Add(replyStringForStringIndex(entry), entry);
+						}
+						Interlocked.Exchange(ref indexContainer, currentIndex);
 					}
-					Interlocked.Exchange(ref indexContainer, currentIndex);
 				}
-				// Exit is not in a finally, so an exception from the string callback leaves the
-				// monitor held.
-				Monitor.Exit(this);
+				finally
+				{
+					// An exception from the string callback still releases the monitor.
+					Monitor.Exit(this);
+				}
 			}
+			return currentIndex;
 		}
 
 		protected IList<T_ModelObject> GetObjectsByStringIndex1(ReplyStringForStringIndex<T_ModelObject> replyStringForStringIndex, string criterion)
 		{
 			// The callback passed in is used only when the index is rebuilt; later calls with
 			// another callback still get the cached index.
-			UpdateStringIndexIfRequired(ref mStringIndex1, replyStringForStringIndex);
-			if (mStringIndex1.ContainsKey(criterion))
+			var stringIndex = UpdateStringIndexIfRequired(ref mStringIndex1, replyStringForStringIndex);
+			if (stringIndex.ContainsKey(criterion))
 			{
-				return mStringIndex1[criterion];
+				return stringIndex[criterion];
 			}
 			return new List<T_ModelObject>();
 		}
@@ -461,10 +472,10 @@ namespace Vector.Reusable.ModelFramework
 
 		protected IList<T_ModelObject> GetObjectsByStringIndex2(ReplyStringForStringIndex<T_ModelObject> replyStringForStringIndex, string criterion)
 		{
-			UpdateStringIndexIfRequired(ref mStringIndex2, replyStringForStringIndex);
-			if (mStringIndex2.ContainsKey(criterion))
+			var stringIndex = UpdateStringIndexIfRequired(ref mStringIndex2, replyStringForStringIndex);
+			if (stringIndex.ContainsKey(criterion))
 			{
-				return mStringIndex2[criterion];
+				return stringIndex[criterion];
 			}
 			return new List<T_ModelObject>();
 		}
@@ -486,7 +497,7 @@ namespace Vector.Reusable.ModelFramework
 			{
 				// Only link sets subscribe, so that deleting a linked object removes it from every
 				// set that links to it.
-				foreach (var modelObject in mPrimaryObjectContainer)
+				foreach (var modelObject in PrimaryObjectContainer)
 				{
 					modelObject.LinkedObjectDeletedEventHandler += modelObject_LinkedObjectDeletedEventHandler;
 				}
@@ -626,17 +637,15 @@ namespace Vector.Reusable.ModelFramework
 		{
 			var dictionaryIf = this as ISetAsDictionary<T_Key, T_Value>;
 
-			// Keys are compared with ==, which is reference equality for these class types unless
-			// they overload the operator.
-			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => (this as ISetAsDictionary<T_Key, T_Value>).GetKey(modelObject) == key);
+			// Keys are compared with Equals, so equal strings match whatever their instance.
+			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => Equals((this as ISetAsDictionary<T_Key, T_Value>).GetKey(modelObject), key));
 			if (null == foundEntry)
 			{
-				// An existing entry keeps its old value; the given value is stored only when the
-				// key is new.
 				foundEntry = CreateAndAdd();
 				dictionaryIf.SetKey(foundEntry, key);
-				dictionaryIf.SetValue(foundEntry, value);
 			}
+			// An existing entry takes the given value as well.
+			dictionaryIf.SetValue(foundEntry, value);
 			return foundEntry;
 		}
 
@@ -647,7 +656,7 @@ namespace Vector.Reusable.ModelFramework
 			var dictionaryIf = this as ISetAsDictionary<T_Key, T_Value>;
 			valueOut = null;
 
-			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => (this as ISetAsDictionary<T_Key, T_Value>).GetKey(modelObject) == key);
+			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => Equals((this as ISetAsDictionary<T_Key, T_Value>).GetKey(modelObject), key));
 			
 			if (null != foundEntry)
 			{

@@ -34,7 +34,7 @@ namespace Vector.Reusable.ModelFramework
         public MultiMap(MultiMap<T_Key, T_Value> other)
         {
             // Initialize dictionary.
-            this.mDictKey2Values = new Dictionary<T_Key, List<T_Value>>(other.KeysCount);
+            this.mDictKey2Values = new Dictionary<T_Key, List<T_Value>>(other.KeysCount, other.mDictKey2Values.Comparer);
 
             // Copy entries from other MultiMap.
             foreach(var pair in other.mDictKey2Values) this.mDictKey2Values.Add(pair.Key, pair.Value.ToList());

@@ -225,9 +225,8 @@ namespace Vector.Reusable.ModelFramework
 			var ms = new MemoryStream();
 			try
 			{
-				// The serializer reads model types from typeof(T_Model).Assembly, not from the
-				// assemblyContainingModel argument, and the bool result is not checked.
-				WriteAsDataContract<T_Model>(ms, typeof(T_Model).Assembly, string.Empty);
+				// The bool result is not checked.
+				WriteAsDataContract<T_Model>(ms, assemblyContainingModel, string.Empty);
 				var retStr = System.Text.Encoding.UTF8.GetString(ms.ToArray());
 				ms.Close();
 				return retStr;
@@ -342,6 +341,9 @@ namespace Vector.Reusable.ModelFramework
 		public bool ReadFromDataContract<T_Model>(Stream unconvertedStream, Assembly assemblyContainingModel, string fileName) where T_Model : SerializableModel
 		{
 			Stream effectiveStream;
+			// A load that failed before may have left collected objects and cached converters.
+			FinishCollectingDeSerializedModelObjects();
+			mDictVersionConverters.Clear();
 			var version = GetFileFormatVersionFromStream(unconvertedStream);
 
 			// convert, if necessary
@@ -390,6 +392,11 @@ namespace Vector.Reusable.ModelFramework
 								}
 								return false;
 							}
+						}
+						// An intermediate output is closed once the next step has read it.
+						if (oldStream != stream && oldStream != unconvertedStream)
+						{
+							oldStream.Close();
 						}
 						// When a step has no converter, stream still holds the last output, so the
 						// chain passes it on unchanged.

@@ -42,7 +42,7 @@ namespace Vector.Reusable.UndoFramework.Core
 		{
 			this.mCapacity = capacity;
 			this.mActions = new List<IVAction>();
-			this.mCurrentIndex = 0;
+			this.mCurrentIndex = -1;
 			// -1 means no saved state has been marked yet.
 			this.mSavedIndex = -1;
 		}
@@ -161,8 +161,8 @@ namespace Vector.Reusable.UndoFramework.Core
         internal void Clear()
 		{
             this.mActions.Clear();
-            // Same state as a new History: empty list, index 0, no saved mark.
-            this.mCurrentIndex = 0;
+            // Same state as a new History: empty list, index -1, no saved mark.
+            this.mCurrentIndex = -1;
 			this.mSavedIndex = -1;
         }
 
@@ -337,6 +337,8 @@ namespace Vector.Reusable.UndoFramework.Core
                     //Im ersten Schritt die aktuelle Action holen
 
                     IVAction action = this.mHistory.MovePrevious();
+                    // An undone action takes no more merges.
+                    mLastRecordedAction = null;
 
                     messageText = string.Format(CultureInfo.CurrentCulture, "Error upon undoing action {0}", action);
 
@@ -423,9 +425,9 @@ namespace Vector.Reusable.UndoFramework.Core
         
         public void Clear()
 		{
-			// Clears the history only; mLastRecordedAction still holds the last action and can
-			// absorb the next one by merging.
+			// The last recorded action is dropped too, so the next action cannot merge into it.
 			this.mHistory.Clear();
+			mLastRecordedAction = null;
 		}
 
 
