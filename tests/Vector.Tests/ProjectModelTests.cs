@@ -128,6 +128,11 @@ namespace Vector.Tests
             finder = new ReferenceFinder("none");
             finder.VisitProjectModel(model);
             Assert.Null(finder.Reference);
+
+            // Resolving references also visits the missing start value of Speed.
+            finder = new ReferenceFinder("speed-fast") { ResolveReferences = true };
+            finder.VisitProjectModel(model);
+            Assert.Same(Variable(model, 1).PreDefinedValues[0], finder.Reference);
         }
 
         private class RecordingVisitor : ModelVisitor
@@ -276,6 +281,12 @@ namespace Vector.Tests
             Variable(model, 0).PossibleValues.Clear();
             var fast = Variable(model, 1).PreDefinedValues[0];
             fast.AddImplyingValue(Variable(model, 0).PreDefinedValues[0]);
+            Assert.Equal(new[] { "circular dependency", "circular dependency" }, Findings(model));
+
+            // A variable that depends on the cycle without being part of it has none.
+            var other = ModelObjectFactory.CreateVariantProperty(model.ProjectControlVariables, "Other");
+            other.ValueType = EnumControlVariableValueType.Integer;
+            Variable(model, 0).PreDefinedValues[0].AddImplyingValue(ModelObjectFactory.CreatePreDefinedValue(other, v => v.IntegerValue = 3));
             Assert.Equal(new[] { "circular dependency", "circular dependency" }, Findings(model));
         }
     }

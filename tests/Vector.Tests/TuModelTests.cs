@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Xml.Linq;
 using Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel;
+using Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities;
 using Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel;
 using Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Persistency;
 using Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Visitors;
@@ -79,6 +81,18 @@ namespace Vector.Tests
             var finder = new ReferenceFinder("tu-5");
             finder.VisitTUModel(model);
             Assert.Same(model.TUControlVariableValues.ControlVariableRefs[0].ControlVariableValues[0], finder.Reference);
+
+            // Resolving references also visits a missing start value.
+            model.TUControlVariableValues.ControlVariableRefs[0].TUStartValue = null;
+            finder = new ReferenceFinder("tu-5") { ResolveReferences = true };
+            finder.VisitTUModel(model);
+            Assert.Same(model.TUControlVariableValues.ControlVariableRefs[0].ControlVariableValues[0], finder.Reference);
+
+            // NaN marks a double that is not set; the integer keeps its value.
+            var value = model.TUControlVariableValues.ControlVariableRefs[0].ControlVariableValues[0];
+            value.DoubleValue = double.NaN;
+            Assert.True(double.IsNaN(value.DoubleValue));
+            Assert.Equal(5, value.IntegerValue);
         }
 
         [Fact]
@@ -131,6 +145,14 @@ namespace Vector.Tests
                 ProjectModelTests.Write(project.GetMergedProjectModel(unknown)));
 
             Assert.Equal(ParameterFileTests.DataText("Project.xml"), ProjectModelTests.Write(project.GetMergedProjectModel(new TUModel())));
+
+            // A data value without bytes is taken over as such.
+            var data = ProjectModelTests.Load(ParameterFileTests.DataText("Project.xml"));
+            data.ProjectControlVariables.ControlVariables[0].ValueType = EnumControlVariableValueType.Data;
+            data.ProjectControlVariables.ControlVariables[0].PreDefinedValues.ToList().ForEach(v => v.DataValue = new List<byte> { 1 });
+            var merged = data.GetMergedProjectModel(Load(TuText())).ProjectControlVariables.ControlVariables[0];
+            Assert.Null(merged.TUStartValue.DataValue);
+            Assert.Equal("tu-5", merged.TUStartValueRef);
         }
 
         [Fact]

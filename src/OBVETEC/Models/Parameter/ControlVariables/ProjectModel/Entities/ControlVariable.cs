@@ -304,14 +304,14 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
         }
         
         /// <summary>
-        /// Called when a linked object is deleted; only the start value link is cleared, and
-        /// nothing else is touched.
+        /// Called when a linked object is deleted; only the start value link and its reference
+        /// string are cleared, and nothing else is touched.
         /// </summary>
         public void LinkedObjectDeleted(ModelObject linkDestination)
         {
             if (ReferenceEquals(linkDestination, mTUStartValue))
             {
-                SetSingleRef(ref mTUStartValue, null, val => mTUStartValue = val);
+                TUStartValue = null;
             }
         }
 

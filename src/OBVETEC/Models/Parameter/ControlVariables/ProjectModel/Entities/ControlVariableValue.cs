@@ -278,8 +278,8 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
                     break;
                 case EnumControlVariableValueType.Data:
                     // The byte list is copied so that later edits to the source do not change this
-                    // value; a null source list throws here.
-                    DataValue = new List<byte>(other.DataValue);
+                    // value; a null source list stays null.
+                    DataValue = other.DataValue != null ? new List<byte>(other.DataValue) : null;
                     break;
             }
             // The hex and raw flags are always copied, whatever the value type.

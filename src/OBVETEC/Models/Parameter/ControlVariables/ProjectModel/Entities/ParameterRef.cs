@@ -7,6 +7,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities
     /// <summary>
     /// Refers to a parameter by its fully qualified name and marks whether it may be changed.
     /// </summary>
+    [DataContract(Name = "ParameterRef")]
     public class ParameterRef : DataModelObject
     {
         [DataMember(Name = "FullyQualifiedName"), DumpIdentifier]

@@ -505,12 +505,13 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
             // PersistencyGuid element leaves the GUID as whatever the created value already holds.
             dicGuid2ModelItem[value.PersistencyGuid] = value;
 
+            // An empty DataValue element gives an empty list; a value without the element keeps a
+            // null DataValue.
+            xmlItem.RunOnElement("DataValue", x => value.DataValue = new List<byte>());
             xmlItem.RunOnElements("DataValue", "Data", 
                 x =>
                     {
-                        // The byte list is created lazily. A value without Data elements keeps a
-                        // null DataValue, not an empty list, and bytes that do not parse are
-                        // skipped.
+                        // Bytes that do not parse are skipped.
                         if (value.DataValue == null)
                         {
                             value.DataValue = new List<byte>();

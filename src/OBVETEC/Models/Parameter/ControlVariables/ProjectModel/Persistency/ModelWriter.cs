@@ -42,11 +42,12 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
 
             try
             {
-                // CloseOutput makes disposing the writer also close the file stream the writer
-                // opened itself.
+                // The document is built before the file is opened, so a failure leaves the old file
+                // as it was. CloseOutput makes disposing the writer also close the file stream the
+                // writer opened itself.
+                var document = WriteToDocument(this.mModel);
                 using (var writer = XmlWriter.Create(fileName, settings))
                 {
-                    var document = WriteToDocument(this.mModel);
                     document.WriteTo(writer);
 
                     return true;

@@ -245,7 +245,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Validati
           continue;
 
         ValidateValue(resultCollector, value, item, pos);
-        if(ContainsCircularDependency(item, value))
+        if(ContainsCircularDependency(item, value, new HashSet<ControlVariable>()))
           resultCollector.SetError(ModelInvalidCode, Resources.ErrorCircularDependency, pos);
       }
     }
@@ -330,10 +330,10 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Validati
     
     /// <summary>
     /// Follows dependent-on values through the predefined values of each referenced variable, and
-    /// reports a cycle when the path comes back to refItem. Cycles that don't pass through refItem
-    /// are not detected and can recurse without end.
+    /// reports a cycle when the path comes back to refItem. Each variable is followed once, so a
+    /// cycle that doesn't pass through refItem ends the search there.
     /// </summary>
-    private static bool ContainsCircularDependency(ControlVariable refItem, ControlVariableValue value)
+    private static bool ContainsCircularDependency(ControlVariable refItem, ControlVariableValue value, HashSet<ControlVariable> followedVariables)
     {
       foreach (var depValue in value.DependentOnValues)
       {
@@ -343,9 +343,12 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Validati
         if (ReferenceEquals(depValue.ControlVariable, refItem))
           return true;
 
+        if (!followedVariables.Add(depValue.ControlVariable))
+          continue;
+
         foreach (var subValue in depValue.ControlVariable.PreDefinedValues)
         {
-          if (ContainsCircularDependency(refItem, subValue))
+          if (ContainsCircularDependency(refItem, subValue, followedVariables))
             return true;
         }
       }

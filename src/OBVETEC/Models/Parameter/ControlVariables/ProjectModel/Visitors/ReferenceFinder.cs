@@ -21,11 +21,11 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Visitors
     }
 
     /// <summary>
-    /// Assumes item is not null; a null value passed to the visitor will throw here.
+    /// A null value, such as an unset start value, is passed on as null.
     /// </summary>
     protected override void PreVisitControlVariableValue(ControlVariableValue item)
     {
-      CheckReference(item, item.PersistencyGuid);
+      CheckReference(item, item != null ? item.PersistencyGuid : null);
     }
 
     private void CheckReference(DataModelObject item, string reference)

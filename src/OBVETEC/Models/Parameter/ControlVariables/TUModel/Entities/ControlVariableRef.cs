@@ -105,11 +105,11 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Entities
 
     public void LinkedObjectDeleted(ModelObject linkDestination)
     {
-      // Only the cached link is cleared; the GUID string stays, so a later read may search for it
-      // again.
+      // The GUID string is cleared with the link, so no later read searches for the deleted value.
       if (ReferenceEquals(linkDestination, mTUStartValue))
       {
         mTUStartValue = null;
+        mTUStartValueRef = string.Empty;
       }
     }
 

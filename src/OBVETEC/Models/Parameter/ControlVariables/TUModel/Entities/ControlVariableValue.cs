@@ -119,8 +119,12 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Entities
                 {
                     mDoubleValue = val;
                     // Convert.ToInt32 rounds to nearest, halves to even: 2.5 gives 2 and 3.5 gives
-                    // 4; values outside the int range throw OverflowException.
-                    mIntegerValue = Convert.ToInt32(val);
+                    // 4; values outside the int range throw OverflowException. NaN, an unset
+                    // double, leaves IntegerValue as it is.
+                    if (!double.IsNaN(val))
+                    {
+                        mIntegerValue = Convert.ToInt32(val);
+                    }
                 });
             }
         }

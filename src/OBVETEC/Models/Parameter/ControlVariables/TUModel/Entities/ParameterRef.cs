@@ -7,6 +7,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Entities
     /// Reference to a parameter by fully qualified name, with a flag saying whether it may be
     /// changed.
     /// </summary>
+    [DataContract(Name = "ParameterRef")]
     public class ParameterRef : DataModelObject
     {
         [DataMember(Name = "FullyQualifiedName")]

@@ -114,13 +114,14 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Persistency
                 return false;
             }
 
-            // Updates stay paused until NotifyModelLoaded forces the full update; on a false
-            // return here they stay paused.
+            // Updates stay paused until NotifyModelLoaded forces the full update; a false return
+            // here forces it itself.
             model.StopUpdatesUntilNextFullUpdate();
 
             //read variant properties
             if (!ReadTUVariantPropertiesModel(model, root))
             {
+                model.NotifyForceFullUpdate();
                 return false;
             }
 
@@ -250,10 +251,11 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Persistency
             xmlItem.ReadElement("IsHexValue", s => value.IsHexValue = s);
             xmlItem.ReadElement("IsRawValue", s => value.IsRawValue = s);
             
+            // An empty DataValue element gives an empty list; values without the element keep
+            // DataValue null.
+            xmlItem.RunOnElement("DataValue", x => value.DataValue = new System.Collections.Generic.List<byte>());
             xmlItem.RunOnElements("DataValue", "Data", x =>
             {
-                // The byte list is created only when a Data element exists, so values without data
-                // keep DataValue null.
                 if (value.DataValue == null)
                 {
                     value.DataValue = new System.Collections.Generic.List<byte>();

@@ -38,11 +38,11 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Persistency
             XmlWriterSettings xws = new XmlWriterSettings { Indent = true, CloseOutput = true, Encoding = Encoding.UTF8 };
             try
             {
-                // The document is built inside the using block, so a model that fails to serialize
-                // still leaves an opened file behind.
+                // The document is built before the file is opened, so a model that fails to
+                // serialize leaves the old file as it was.
+                XDocument xd = WriteToDocument(mModel);
                 using (XmlWriter xw = XmlWriter.Create(fileName, xws))
                 {
-                    XDocument xd = WriteToDocument(mModel);
                     xd.WriteTo(xw);
                     return true;
                 }

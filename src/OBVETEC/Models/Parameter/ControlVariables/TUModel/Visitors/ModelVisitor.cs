@@ -151,9 +151,8 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.TUModel.Visitors
 
         protected override void PreVisitControlVariableValue(ControlVariableValue item)
         {
-            // item is dereferenced here before CheckReference tests it for null, so a null value
-            // would throw.
-            CheckReference(item, item.PersistencyGuid);
+            // A missing value, such as an unset start value, is passed on as null.
+            CheckReference(item, item != null ? item.PersistencyGuid : null);
         }
 
         private void CheckReference(DataModelObject item, string reference)
