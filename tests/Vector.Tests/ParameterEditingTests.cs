@@ -310,6 +310,11 @@ namespace Vector.Tests
             Assert.Equal("renamed", section.Parameters[1].Name);
             Assert.Equal(7, section.Selectors[1].IntegerValue);
 
+            // New text undoes to the text it replaced.
+            section.Selectors[1].OriginalStringValue = "9";
+            model.Undo();
+            Assert.Equal("7", section.Selectors[1].OriginalStringValue);
+
             model.ClearActions();
             Assert.False(model.CanUndo);
             Assert.False(model.CanRedo);

@@ -108,7 +108,10 @@ namespace Vector.Tests
         public void ModelWriter_OmitEmptyGroupAndReplaceAutoType()
         {
             var model = Read(Header + "ScalarSingleRecord\n\nName\tType\tInfo\tValue\nn\tAuto\t\t0x10\nf\tAuto\t\t2.5\n");
-            // Records before any group line go into a hidden group without name.
+            // Records before any group line go into a hidden group without name, on every read.
+            var reader = new ModelReader(model);
+            Assert.True(reader.ReadFromString(Header + "ScalarSingleRecord\n\nName\tType\tInfo\tValue\nx\tAuto\t\t1\n"));
+            Assert.True(reader.ReadFromString(Header + "ScalarSingleRecord\n\nName\tType\tInfo\tValue\nn\tAuto\t\t0x10\nf\tAuto\t\t2.5\n"));
             var group = model.ParameterDB.ParameterGroups.Single();
             Assert.False(group.Visible);
             group.Visible = true;
@@ -152,6 +155,10 @@ namespace Vector.Tests
             Assert.Contains("SelectorType\tInteger\t\t1\t0x2\nDefaultSelector\t1\nA::B::p\tInteger\t\t10\t0xFF\n", parameterText);
             var list = Section<ScalarListParameterFileSection>(model, 1).ParameterLists.Single();
             Assert.Contains("L\tAuto\t\t1\n\t\t\t2\n\t\t\t3\n", CopyPasteHelper.GetStringRepresentation(list).Replace("\r\n", "\n"));
+
+            // A struct section without a struct copies out empty.
+            var empty = ModelObjectFactory.CreateStructParameterFileSection(group, false);
+            Assert.Equal(Header + "Group\tMain\n\nStructSingleRecord\n\n", CopyPasteHelper.GetStringRepresentation(empty).Replace("\r\n", "\n"));
         }
 
         [Fact]
@@ -191,6 +198,18 @@ namespace Vector.Tests
 
             ParameterValueConvert.SetValue(section.Parameters[1], "hello world");
             Assert.Equal("hello world", section.Parameters[1].ParameterValueDependencies[0].Value.StringValue);
+
+            // Data values are identified by their bytes, also when the type is automatic or no bytes are set.
+            var data = Read(Header + "ScalarSingleRecord\n\nName\tType\tInfo\tValue\na\tAuto\t\t0A FF\nd\tData\t\t\n");
+            var dataParameters = Section<ScalarParameterFileSection>(data, 0).Parameters;
+            Assert.Equal("0A FF", dataParameters[0].ParameterValueDependencies[0].Value.DumpIdentifier);
+            Assert.Equal(string.Empty, ModelObjectFactory.CreateParameterValue(ModelObjectFactory.CreateParameterValueDependency(dataParameters[1])).DumpIdentifier);
+
+            // The text of an existing list value is replaced.
+            var list = Read(Header + "ScalarListSingleRecord\n\nName\tType\tInfo\tValues\nl\tAuto\t\t1\n\t\t\t2\n");
+            var listParameter = Section<ScalarListParameterFileSection>(list, 0).ParameterLists[0];
+            ParameterValueConvert.SetOriginalStringValue(listParameter, 0, null, "9");
+            Assert.Equal(new[] { "9", "2" }, listParameter.ParameterValueListDependencies[0].Values.Select(v => v.OriginalStringValue));
         }
 
         [Fact]
@@ -229,6 +248,40 @@ namespace Vector.Tests
             Assert.All(lists, l => Assert.Equal(3, l.ParameterValueListDependencies.Count));
             Assert.Equal(new[] { 2, 2, 1 }, lists[1].ParameterValueListDependencies.Select(d => d.Values.Count));
             Assert.Same(green, lists[1].ParameterValueListDependencies[2].Selector);
+
+            // A later struct's selectors and lengths count for the earlier structs as well.
+            var yellow = ModelObjectFactory.CreateSelector(section);
+            yellow.OriginalStringValue = "yellow";
+            var yellowLine = ModelObjectFactory.CreateParameterValueListDependency(ModelObjectFactory.CreateParameterList(ModelObjectFactory.CreateParameterStructList(section)));
+            yellowLine.Selector = yellow;
+            foreach (var text in new[] { "1", "2", "3", "4" })
+            {
+                ModelObjectFactory.CreateParameterValue(yellowLine).OriginalStringValue = text;
+            }
+            model.AdjustParameterStructListLengthsForParameterServer();
+            Assert.All(lists, l => Assert.Equal(4, l.ParameterValueListDependencies.Single(d => d.Selector == yellow).Values.Count));
+        }
+
+        [Fact]
+        public void ModelWriter_StructListColumnsStayAligned_WhenAListIsShorter()
+        {
+            var model = Read(Header + "StructListMultiRecord\n\nStructName\tSL\nSelectorType\tString\tred\t\t\nDefaultSelector\tred\n"
+                + "ParameterName\t\tx\ty\tz\nType\t\tInteger\tInteger\tInteger\nInfo\t\t\t\t\nValues\t\t1\t4\t5\n\t\t2\t8\t6\n\t\t3\t9\t7\n");
+            var lists = Section<StructListParameterFileSection>(model, 0).ParameterStructList[0].ParameterLists;
+            var y = lists[1].ParameterValueListDependencies[0].Values;
+            y[2].Delete();
+            y[1].Delete();
+            Assert.EndsWith("Values\t\t1\t4\t5\n\t\t2\t\t6\n\t\t3\t\t7\n\n", Write(model));
+            y[0].Delete();
+            Assert.EndsWith("Values\t\t1\t\t5\n\t\t2\t\t6\n\t\t3\t\t7\n\n", Write(model));
+        }
+
+        [Fact]
+        public void Reader_StructRecordWithoutTypeLine_CreatesNoParameters()
+        {
+            var model = Read(Header + "StructSingleRecord\n\nStructName\tS\nParameterName\t\ta\tb\n\nScalarSingleRecord\n\nName\tType\tInfo\tValue\np\tInteger\t\t1\n");
+            Assert.Empty(Section<StructParameterFileSection>(model, 0).ParameterStruct.Single().Parameters);
+            Assert.Equal("p", Section<ScalarParameterFileSection>(model, 1).Parameters.Single().Name);
         }
     }
 }

@@ -174,6 +174,14 @@ namespace Vector.Tests
             Assert.Equal(1, position.Parameter.IndexInMasterContainer);
             Assert.Equal(1, position.ValueDependency.IndexInMasterContainer);
             Assert.Equal(value.UniqueKey, position.Value.UniqueKey);
+
+            // A struct member without a value for the first selector still points at its struct and itself.
+            model = ParameterFileTests.Read(ParameterFileTests.Header + "StructMultiRecord\n\nStructName\tSM\nSelectorType\tString\ton\t\toff\t\nDefaultSelector\ton\n"
+                + "ParameterName\t\tm\tn\tm\tn\nType\t\tInteger\tInteger\tInteger\tInteger\nInfo\t\t\t\t\t\nValue\t\t1\t2\tx\t4\n");
+            var member = ParameterFileTests.Section<StructParameterFileSection>(model, 0).ParameterStruct[0].Parameters[0];
+            member.ParameterValueDependencies[0].Delete();
+            position = Validate(model, out valid).Single(r => r.ErrorText == "Integer value expected").ModelPosition;
+            Assert.Equal(member.UniqueKey, position.SubParameter.UniqueKey);
         }
 
         [Theory]

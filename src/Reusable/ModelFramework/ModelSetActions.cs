@@ -50,11 +50,13 @@ namespace Vector.Reusable.ModelFramework
 				return;
 			}
 			mIsDone = false;
-			DoUnExecute();
+			// The actions recorded while this one ran are undone first, in reverse of the order
+			// they were done in.
 			if (mNestedActions != null)
 			{
 				mNestedActions.UnExecute();
 			}
+			DoUnExecute();
 		}
 	}
 

@@ -278,7 +278,12 @@ namespace Vector.OBVETEC.Models.Parameter
                                 }
                             }
                         }
+                    }
 
+                    // Padding starts only after every struct is scanned, so the selectors and
+                    // lengths of later structs count for earlier ones too.
+                    foreach (var paramStruct in section.ParameterStructList)
+                    {
                         // add empty line deps to struct-lists, where there are dependencies for other structs missing
                         foreach (var paramList in paramStruct.ParameterLists)
                         {

@@ -397,7 +397,9 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                         return mStringValue;
 
                     case EnumParameterValueType.Data:
-                        string hexVal = BitConverter.ToString(mDataValue.ToArray());
+                        // Read through DataValue, so auto-typed values count; no bytes give no text.
+                        var dataValue = DataValue;
+                        string hexVal = dataValue != null ? BitConverter.ToString(dataValue.ToArray()) : string.Empty;
                         // BitConverter gives "01-AB-FF". Replacing the dashes gives "01 AB FF".
                         hexVal = hexVal.Replace("-", " ");
                         return hexVal;
@@ -649,7 +651,9 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             {
                 case EnumParameterValueType.Integer:
                     var intValue = IntegerValue;
-                    return intValue.ToString(System.Globalization.CultureInfo.InvariantCulture) + " (source: " + SymbolicValueSourceType + ")";
+                    // Unsigned values are shown as ulong, as in DumpIdentifier.
+                    var intText = IsUInt64Value ? ((ulong)intValue).ToString(System.Globalization.CultureInfo.InvariantCulture) : intValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    return intText + " (source: " + SymbolicValueSourceType + ")";
 
                 case EnumParameterValueType.String:
                     return StringValue;

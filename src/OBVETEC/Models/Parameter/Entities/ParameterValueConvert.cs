@@ -161,12 +161,12 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                 return;
             }
             ParameterValue val = null;
-            // Only the last created value gets the text, so nothing is written when the slot
-            // already exists; only growing the list by at least one entry writes.
+            // Missing value slots are created; the text goes to the value at index.
             while (index >= dependency.Values.Count)
             {
                 val = ModelObjectFactory.CreateParameterValue(dependency);
             }
+            val = dependency.Values[index];
             if (val == null)
             {
                 return;
@@ -175,11 +175,12 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         }
         public static void SetValue(ParameterList parameterList, int index, string value, Selector selector)
         {
-            // With no selector this sets the value through the plain overload and then still goes
-            // on, looking for a dependency whose selector is null.
+            // With no selector this sets the value through the plain overload, in the first
+            // dependency, and is done.
             if (null == selector)
             {
                 SetValue(parameterList, index, value);
+                return;
             }
             if (null == parameterList ||
                 index < 0)
@@ -462,9 +463,11 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                 return EnumSymbolicValueSourceType.None;
             }
 
-            // The value text loses its prefix even when the prefix is unknown and None is
-            // returned.
-            stringValue = prefixValue[1];
+            // The value text loses its prefix only when the prefix is known.
+            if (prefixValue[0] == ValueTablePrefixSV || prefixValue[0] == ValueTablePrefixSignal || prefixValue[0] == ValueTablePrefixEV)
+            {
+                stringValue = prefixValue[1];
+            }
 
             switch (prefixValue[0])
             {

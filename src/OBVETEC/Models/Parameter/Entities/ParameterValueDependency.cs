@@ -55,8 +55,12 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                 // text, not the source's selector object.
                 parameterValueDependency.Selector = parameterValueDependency.Parameter.ParentSection.Selectors.GetSelectorByValueAsString(selector.ValueAsString);
             }
-            var paramValue = ModelObjectFactory.CreateParameterValue(parameterValueDependency);
-            Value.CopyTo(paramValue);
+            // A dependency without a value copies without one.
+            if (Value != null)
+            {
+                var paramValue = ModelObjectFactory.CreateParameterValue(parameterValueDependency);
+                Value.CopyTo(paramValue);
+            }
         }
 
         public void MustDeleteMasterObject(ModelObject modelObject)

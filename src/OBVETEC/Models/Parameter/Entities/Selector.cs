@@ -100,9 +100,8 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                     return;
                 }
                 
-                // The old value recorded for undo is mStringValue, not mOriginalStringValue; after
-                // a hex value is normalized, the two can differ.
-                this.SetProperty(mStringValue, value, SetValue);
+                // The old value recorded for undo is the text this value replaces.
+                this.SetProperty(mOriginalStringValue, value, SetValue);
             }
         }
 

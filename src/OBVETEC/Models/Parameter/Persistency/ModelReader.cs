@@ -66,6 +66,8 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 				// The model is recreated before parsing, so a failed read still leaves the
 				// previous database replaced.
 				mModel.CreateParameterDB();
+				// A group of an earlier read belongs to the replaced database.
+				mCurrentGroup = null;
 				bool result = true;
 				string line;
 
@@ -636,7 +638,7 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 			for (int i = 2; i < valueTypesLineCount; i++)
 			{
 				ParameterList paraList = ModelObjectFactory.CreateParameterList(paraStructList);
-				string nameString = valueTypesLineCount > i ? paraNamesLine[i] : "";
+				string nameString = valueTypesLineCount > i && paraNamesLine != null ? paraNamesLine[i] : "";
 				GetNameAndNamespaces(nameString, out Namespace ns, out string name);
 				paraList.Namespace = ns;
 				paraList.Name = name;
@@ -1753,6 +1755,11 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 		/// </summary>
 		private static void RemoveEmptyStringsFromEnd(IList<string> section)
 		{
+			// A record without the line, such as a struct without a Type line, has nothing to trim.
+			if (section == null)
+			{
+				return;
+			}
 			int lastUsed = section.Count - 1;
 			for (; lastUsed >= 0; lastUsed--)
 			{

@@ -306,9 +306,12 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
             var sourceStructFileSection = sourceSection as StructParameterFileSection;
             if (sourceStructFileSection != null)
             {
-                // Only the first struct is copied. An empty section passes null on to the copy.
+                // Only the first struct is copied. An empty section copies out empty.
                 ParameterStruct parameterStruct = sourceStructFileSection.ParameterStruct.FirstOrDefault();
-                CopyParameter2Section(targetSection as StructParameterFileSection, parameterStruct);
+                if (parameterStruct != null)
+                {
+                    CopyParameter2Section(targetSection as StructParameterFileSection, parameterStruct);
+                }
                 return;
             }
 
@@ -316,7 +319,10 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
             if (sourceStructListFileSection != null)
             {
                 ParameterStructList parameterStructList = sourceStructListFileSection.ParameterStructList.FirstOrDefault();
-                CopyParameter2Section(targetSection as StructListParameterFileSection, parameterStructList);
+                if (parameterStructList != null)
+                {
+                    CopyParameter2Section(targetSection as StructListParameterFileSection, parameterStructList);
+                }
             }
         }
 

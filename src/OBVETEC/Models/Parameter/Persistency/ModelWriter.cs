@@ -495,9 +495,6 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
 
                             if (dep.Values.Count > 0)
                             {
-                                // Only rows that already exist get a cell here; shorter lists
-                                // leave later rows unpadded for this column and rely on the
-                                // padding given when a row is first created.
                                 valueRow[0].Append('\t');
                                 valueRow[0].Append(GetStringWithoutDelimiterAndNewLine(dep.Values[0].OriginalStringValue));
                                 for (int j = 1; j < dep.Values.Count; j++)
@@ -518,6 +515,12 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
                                     valueRow[j].Append('\t');
                                     valueRow[j].Append(GetStringWithoutDelimiterAndNewLine(dep.Values[j].OriginalStringValue));
                                 }
+                            }
+                            // Rows below the last value of this list, the first row too when the
+                            // list is empty, get an empty cell, so later columns stay aligned.
+                            for (int j = dep.Values.Count; j < valueRow.Count; j++)
+                            {
+                                valueRow[j].Append('\t');
                             }
                             // valueCounter counts written columns starting at 2; it goes up for
                             // every matching dependency, even one with no values, so padding for
@@ -621,9 +624,9 @@ namespace Vector.OBVETEC.Models.Parameter.Persistency
             if (stringValue == null)
                 return string.Empty;
 
-            // Tabs become four spaces and the platform newline becomes one space so a value can
-            // never split a cell or a row; a lone line feed on Windows is not replaced.
-            return stringValue.Replace("\t", "    ").Replace(Environment.NewLine, " ");
+            // Tabs become four spaces and each line break, CR LF, CR or LF, becomes one space so a
+            // value can never split a cell or a row.
+            return stringValue.Replace("\t", "    ").Replace("\r\n", " ").Replace('\r', ' ').Replace('\n', ' ');
         }
 
         private void WriteParameterType(TextWriter fs, string parameterType)

@@ -344,11 +344,10 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                     if (valueDependency.Selector != null)
                     {
                         // &= keeps the first failure while still validating every dependency, so
-                        // that all errors are collected. The dependency index comes from the
-                        // selector when there is one, and otherwise from the dependency object
-                        // itself.
+                        // that all errors are collected. The dependency index is the place of the
+                        // dependency in the parameter's list, whatever its selector's place.
                         isValid &= ValidateValueDependency(resultCollector, parameter, valueDependency, parameter.ValueType, 
-                                                           valueDependency.Selector.IndexInMasterContainer, 
+                                                           parameter.GetParameterValueListDependencies.IndexOf(valueDependency), 
                                                            isSubParameter, symbolValidator);
                     }
                     else
@@ -499,6 +498,8 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                 int iValue;
 
                 position.ValueDependency = new IndexUniqueKey(selector.IndexInMasterContainer, selector.UniqueKey);
+                // An error at the selector type is reported for its own selector only.
+                position.PositionType = EnumPositionType.Selector;
 
                 // controlVar is assigned only here and is never reset between iterations or
                 // sections. The lookup depends solely on the section's default selector, so every
@@ -562,6 +563,7 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                             switch(controlVar.ValueType)
                             {
                                 case EnumControlVariableValueType.Integer:
+                                    bool isSelectorValueFound = true;
                                     if(!StandardValueParsers.Int32.ParseValue(selector.OriginalStringValue, out iValue) &&
                                        !ParameterModelStringUtil.IsHexValue(selector.OriginalStringValue, out iValue))
                                     {
@@ -575,21 +577,20 @@ namespace Vector.OBVETEC.Models.Parameter.Validation
                                             {
                                                 resultCollector.SetError(1, Resources.ErrorIntegerValueOrValueTableEntryExpected, position, ValidationResultDepth.Weak);
                                                 isValid = false;
+                                                isSelectorValueFound = false;
                                             }
                                         }
                                         else
                                         {
                                             resultCollector.SetError(1, Resources.ErrorIntegerValueExpected, position, ValidationResultDepth.Weak);
                                             isValid = false;
+                                            isSelectorValueFound = false;
                                         }
                                         
                                     }
-                                    // isValid accumulates across all selectors of the section, not
-                                    // only this one. After any earlier selector has failed, range
-                                    // and possible-value warnings are no longer produced for the
-                                    // selectors that follow. It also guards against iValue being
-                                    // read when parsing failed and was left unset.
-                                    if(isValid)
+                                    // Range and possible values are checked for each selector whose
+                                    // value was found, so iValue is never read when parsing failed.
+                                    if(isSelectorValueFound)
                                     {
                                         if (controlVar.Min != null && controlVar.Max != null)
                                         {
