@@ -100,8 +100,7 @@ namespace Vector.Reusable.ModelFramework
 
 		protected IVAction DoCreateAddAndNotifyAction(int insertAtIndex, T_ModelObject modelObject)
 		{
-			AddChildAction<T_ModelObject> action = new AddChildAction<T_ModelObject>(this, modelObject, insertAtIndex);
-			return action;
+			return new AddChildAction<T_ModelObject>(this, modelObject, insertAtIndex);
 		}
 
 		protected void DoExecuteAddAndNotifyAction(IVAction action)
@@ -130,7 +129,7 @@ namespace Vector.Reusable.ModelFramework
 
 			if (((IMasterObjectContainer)this).InternalModel.ActionManager != null)
 			{
-				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction((IVAction)action);
+				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction(action);
 			}
 		}
 
@@ -161,7 +160,7 @@ namespace Vector.Reusable.ModelFramework
 
 			if (((IMasterObjectContainer)this).InternalModel.ActionManager != null)
 			{
-				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction((IVAction)action);
+				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction(action);
 			}
 		}
 		#endregion
@@ -173,7 +172,7 @@ namespace Vector.Reusable.ModelFramework
 
 			if (((IMasterObjectContainer)this).InternalModel.ActionManager != null)
 			{
-				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction((IVAction)action);
+				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction(action);
 			}
 		}
 
@@ -207,7 +206,7 @@ namespace Vector.Reusable.ModelFramework
 
 			if (((IMasterObjectContainer)this).InternalModel.ActionManager != null)
 			{
-				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction((IVAction)action);
+				((IMasterObjectContainer)this).InternalModel.ActionManager.RecordAction(action);
 			}
 		}
 
@@ -638,7 +637,7 @@ namespace Vector.Reusable.ModelFramework
 			var dictionaryIf = this as ISetAsDictionary<T_Key, T_Value>;
 
 			// Keys are compared with Equals, so equal strings match whatever their instance.
-			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => Equals((this as ISetAsDictionary<T_Key, T_Value>).GetKey(modelObject), key));
+			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => Equals(dictionaryIf.GetKey(modelObject), key));
 			if (null == foundEntry)
 			{
 				foundEntry = CreateAndAdd();
@@ -656,7 +655,7 @@ namespace Vector.Reusable.ModelFramework
 			var dictionaryIf = this as ISetAsDictionary<T_Key, T_Value>;
 			valueOut = null;
 
-			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => Equals((this as ISetAsDictionary<T_Key, T_Value>).GetKey(modelObject), key));
+			T_ModelObject foundEntry = PrimaryObjectContainer.Find(modelObject => Equals(dictionaryIf.GetKey(modelObject), key));
 			
 			if (null != foundEntry)
 			{

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 using System.Diagnostics;
-using Vector.Reusable.ModelFramework;
 
 namespace Vector.Reusable.ModelFramework
 {

@@ -95,8 +95,7 @@ namespace Vector.Reusable.UndoFramework.Core
 				return null;
 
 			this.mCurrentIndex++;
-			IVAction retAction = this.mActions[this.mCurrentIndex];
-			return retAction;
+			return this.mActions[this.mCurrentIndex];
 		}
 
 	    /// <summary>

@@ -48,8 +48,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                     namespaceQualifier = Namespace.FullyQualifiedName;
                     namespaceQualifier += "::";
                 }
-                string result = namespaceQualifier + Name;
-                return result;
+                return namespaceQualifier + Name;
             }
         }
 

@@ -98,7 +98,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             {
                 // Selectors are matched by reference identity, not by value, so an equal but
                 // separate Selector instance gets its own new dependency.
-                if ((object)paraDep.Selector != (object)selector)
+                if (paraDep.Selector != selector)
                 {
                     continue;
                 }
@@ -149,7 +149,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             }
             else
             {
-                dependency = parameterList.ParameterValueListDependencies.FirstOrDefault(p => (object)p.Selector == (object)selector);
+                dependency = parameterList.ParameterValueListDependencies.FirstOrDefault(p => p.Selector == selector);
                 if (dependency == null)
                 {
                     dependency = parameterList.ParameterValueListDependencies.CreateAndAdd();
@@ -160,13 +160,12 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             {
                 return;
             }
-            ParameterValue val = null;
             // Missing value slots are created; the text goes to the value at index.
             while (index >= dependency.Values.Count)
             {
-                val = ModelObjectFactory.CreateParameterValue(dependency);
+                ModelObjectFactory.CreateParameterValue(dependency);
             }
-            val = dependency.Values[index];
+            var val = dependency.Values[index];
             if (val == null)
             {
                 return;
@@ -190,7 +189,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             ParameterValueListDependency dependency = null;
             foreach (ParameterValueListDependency paraDep in parameterList.ParameterValueListDependencies)
             {
-                if ((object)paraDep.Selector != (object)selector)
+                if (paraDep.Selector != selector)
                 {
                     continue;
                 }
@@ -315,8 +314,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
                 // value holds 0 for integers.
                 if (ParameterModelStringUtil.TryParse(valueString, out integerValue, out isUInt64) || ParameterModelStringUtil.IsHexValue(valueString, out integerValue, out isUInt64))
                 {
-                    result = EnumParameterValueType.Integer;
-                    return result;
+                    return EnumParameterValueType.Integer;
                 }
             }
 
@@ -659,7 +657,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
             {
                 // The selector's position is the count of dependencies before the first one
                 // holding that selector, again matched by reference.
-                selectorPosition += parameterList.GetParameterValueListDependencies.TakeWhile(paraDep => (object)selector != (object)paraDep.Selector).Count();
+                selectorPosition += parameterList.GetParameterValueListDependencies.TakeWhile(paraDep => selector != paraDep.Selector).Count();
             }
             // The dependency and the value slot must already exist; the public SetValue overloads
             // make sure of this before calling.

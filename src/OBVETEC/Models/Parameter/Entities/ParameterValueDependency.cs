@@ -87,8 +87,7 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
         {
             get
             {
-                var retVal = new List<ParameterValue> { mParameterValue };
-                return retVal;
+                return new List<ParameterValue> { mParameterValue };
             }
         }
     }

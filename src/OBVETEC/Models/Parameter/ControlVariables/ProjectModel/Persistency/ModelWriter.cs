@@ -5,7 +5,6 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
     using System.Xml;
     using System.Xml.Linq;
     using Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Entities;
-    using Vector.OBVETEC.Models.Parameter.ModelCommon;
     using Vector.Reusable.ModelFramework;
 
     /// <summary>
@@ -268,7 +267,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
                 var dependentOnValuesCollection = xmlItem.AddElement("DependentOnValues");
                 foreach (ControlVariableValue value in item.DependentOnValues)
                 {
-                    dependentOnValuesCollection.AddElement("VariantPropertyValueRef", ((IControlVariableValue)value).PersistencyGuid);
+                    dependentOnValuesCollection.AddElement("VariantPropertyValueRef", value.PersistencyGuid);
                 }
             }
 
@@ -276,7 +275,7 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
                 var implyingValuesCollection = xmlItem.AddElement("ImplyingValues");
                 foreach (ControlVariableValue value in item.ImplyingValues)
                 {
-                    implyingValuesCollection.AddElement("VariantPropertyValueRef", ((IControlVariableValue)value).PersistencyGuid);
+                    implyingValuesCollection.AddElement("VariantPropertyValueRef", value.PersistencyGuid);
                 }
             }
 
