@@ -569,18 +569,18 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
 
             set
             {
-                var value1 = value as Namespace;
+                var ns = value as Namespace;
                 // The setter only stores Namespace instances. A non-null INamespace of any other
                 // type is ignored. Null clears the link, and the same instance causes no change
                 // notification.
-                if ((value1 == mNamespace) || ((value1 == null) && (value != null)))
+                if ((ns == mNamespace) || ((ns == null) && (value != null)))
                 {
                     return;
                 }
 
                 // SetSingleRef sends no property-change notice of its own here, so one is raised
                 // explicitly after the link changes.
-                SetSingleRef(ref mNamespace, value1, delegate(Namespace val) { mNamespace = val; });
+                SetSingleRef(ref mNamespace, ns, delegate(Namespace val) { mNamespace = val; });
                 ExplicitNotifyPostPropChange();
             }
         }
@@ -778,15 +778,15 @@ namespace Vector.OBVETEC.Models.Parameter.Entities
 
             set
             {
-                var value1 = value as Namespace;
+                var ns = value as Namespace;
                 // Same rule as in ParameterList: the setter ignores a non-Namespace INamespace,
                 // null clears the link, and an unchanged link raises no notification.
-                if ((value1 == mNamespace) || ((value1 == null) && (value != null)))
+                if ((ns == mNamespace) || ((ns == null) && (value != null)))
                 {
                     return;
                 }
 
-                SetSingleRef(ref mNamespace, value1, delegate(Namespace val) { mNamespace = val; });
+                SetSingleRef(ref mNamespace, ns, delegate(Namespace val) { mNamespace = val; });
                 ExplicitNotifyPostPropChange();
             }
         }
