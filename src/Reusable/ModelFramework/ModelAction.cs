@@ -10,7 +10,7 @@ namespace Vector.Reusable.ModelFramework
 		/// </summary>
 		private int? mPrevUniqueKey;
 
-		#region MMeber
+		#region Members
 
 		protected bool InternalCanExecute
 		{

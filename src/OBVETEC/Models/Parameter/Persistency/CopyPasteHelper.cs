@@ -5,8 +5,8 @@ using Vector.OBVETEC.Models.Parameter.Entities;
 namespace Vector.OBVETEC.Models.Parameter.Persistency
 {
     /// <summary>
-    /// Builds a temporary one-group ParameterModel from the selection and returns its XML text for
-    /// the clipboard. Null input gives null.
+    /// Builds a temporary one-group ParameterModel from the selection and returns its parameter-file
+    /// text for the clipboard. Null input gives null.
     /// </summary>
     public static class CopyPasteHelper
     {
