@@ -67,9 +67,9 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
             {
                 bool ret;
 
-                using (StreamReader mReader = new StreamReader(fileName, Encoding.UTF8))
+                using (StreamReader reader = new StreamReader(fileName, Encoding.UTF8))
                 {
-                    ret = LoadFromDocument(this.mModel, mReader);
+                    ret = LoadFromDocument(this.mModel, reader);
                 }
 
                 if (ret)
@@ -96,9 +96,9 @@ namespace Vector.OBVETEC.Models.Parameter.ControlVariables.ProjectModel.Persiste
             {
                 bool ret;
 
-                using (StringReader mReader = new StringReader(content))
+                using (StringReader reader = new StringReader(content))
                 {
-                    ret = LoadFromDocument(this.mModel, mReader);
+                    ret = LoadFromDocument(this.mModel, reader);
                 }
 
                 if (ret)
